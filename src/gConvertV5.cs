@@ -785,11 +785,11 @@ namespace BaseCode6
                                                     if (v4CtNote is not null)
                                                     {
                                                         // Subjects are cut to fit a short field: a
-                                                        // 100-character description keeps its first 79
+                                                        // 100-character description keeps its first 80
                                                         // characters, while an 80-character one is kept
                                                         // whole.
                                                         if (v4CtNote.Length > 80)
-                                                            v4CtNote = v4CtNote.Substring(0, 79);
+                                                            v4CtNote = v4CtNote.Substring(0, 80);
                                                     }
                                                     else
                                                         v4CtNote = "";
