@@ -781,7 +781,7 @@ namespace BaseCode6
 
                                             case "Contact_Subject":
                                                 {
-                                                    string v4CtNote = Conversions.ToString(sourceTable.Rows[i]["Activity_Description"]);
+                                                    string v4CtNote = sourceTable.Rows[i]["Activity_Description"] is DBNull ? null : Conversions.ToString(sourceTable.Rows[i]["Activity_Description"]);
                                                     if (v4CtNote is not null)
                                                     {
                                                         // Subjects are cut to fit a short field: a

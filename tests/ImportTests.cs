@@ -207,14 +207,15 @@ INSERT INTO Contact_Notes VALUES ('cn1','No','20','7','cm1','2020-03-04','Phone'
         }
 
         [Fact]
-        public void ContactNoteSubjectKeepsItsFirst80Characters()
+        public void ContactNoteSubjectKeepsItsFirst80CharactersAndIsEmptyWhenNull()
         {
             string a80 = new string('a', 80);
             RunImport(DialogResult.Yes, Version5Database(
                 "UPDATE Contact_Notes SET Activity_Description = '" + a80 + new string('b', 20) + "' WHERE KeyID = 'cn1';" +
-                "UPDATE Contact_Notes SET Activity_Description = '" + new string('c', 80) + "' WHERE KeyID = 'cn2';"));
+                "UPDATE Contact_Notes SET Activity_Description = '" + new string('c', 80) + "' WHERE KeyID = 'cn2';" +
+                "INSERT INTO Contact_Notes (KeyID, IsDeleted, Contact_Notes_ID, Contacts_Manager_ID, Contacts_Manager_KeyID) VALUES ('cn3','No','30','7','cm1');"));
 
-            Assert.Equal(new[] { a80, new string('c', 80) },
+            Assert.Equal(new[] { a80, new string('c', 80), "" },
                 Read("SELECT Contact_Subject FROM Contact_Notes ORDER BY Contact_Notes_ID").Rows.Cast<DataRow>().Select(r => r[0]));
         }
     }
