@@ -109,6 +109,12 @@ INSERT INTO Contact_Notes VALUES ('cn1','No','20','7','cm1','2020-03-04','Phone'
             return gData.ReadDataTable(mData._connString, sql);
         }
 
+        // The first column of the rows that the query returns.
+        private static IEnumerable<object> Column(string sql)
+        {
+            return Read(sql).Rows.Cast<DataRow>().Select(r => r[0]);
+        }
+
         private static int Count(string table)
         {
             DataTable rows = Read("SELECT * FROM " + table);
@@ -124,15 +130,15 @@ INSERT INTO Contact_Notes VALUES ('cn1','No','20','7','cm1','2020-03-04','Phone'
             Assert.Equal(2, Count("System_Settings"));
             Assert.Equal("Blue", Read("SELECT Setting_Value FROM System_Settings WHERE System_Settings_ID = '2'").Rows[0][0]);
             Assert.Equal(new[] { "1|Address|<a/>", "2|Shipping|<s/>" },
-                Read("SELECT System_Labels_ID || '|' || Label_Title || '|' || Label_Design FROM System_Labels ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT System_Labels_ID || '|' || Label_Title || '|' || Label_Design FROM System_Labels ORDER BY 1"));
             Assert.Equal(new[] { "1|a.pdf|docs/a.pdf", "2|b.txt|docs/b.txt" },
-                Read("SELECT System_Attachments_ID || '|' || File_Name || '|' || File_Path FROM System_Attachments ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT System_Attachments_ID || '|' || File_Name || '|' || File_Path FROM System_Attachments ORDER BY 1"));
             Assert.Equal(new[] { "7|cm1|Acme Ltd|Springfield|IL|first", "9|cm2|Jones Co|Shelbyville|IL|second" },
-                Read("SELECT Contacts_ID || '|' || KeyID || '|' || Company_Name || '|' || City_Name || '|' || State_Name || '|' || Notes FROM Contacts ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT Contacts_ID || '|' || KeyID || '|' || Company_Name || '|' || City_Name || '|' || State_Name || '|' || Notes FROM Contacts ORDER BY 1"));
             Assert.Equal(new[] { "1|n1|Call back", "2|n2|Order paper" },
-                Read("SELECT System_Notes_ID || '|' || Parent_KeyID || '|' || Note_Text FROM System_Notes ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT System_Notes_ID || '|' || Parent_KeyID || '|' || Note_Text FROM System_Notes ORDER BY 1"));
             Assert.Equal(new[] { "20|7|cm1|Phone|Alice Smith|Order|12.5", "21|9|cm2|Email|Bob Jones|Quote|0" },
-                Read("SELECT Contact_Notes_ID || '|' || Contacts_ID || '|' || Contacts_KeyID || '|' || Communication_Type || '|' || Person_Name || '|' || Contact_Subject || '|' || Mileage FROM Contact_Notes ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT Contact_Notes_ID || '|' || Contacts_ID || '|' || Contacts_KeyID || '|' || Communication_Type || '|' || Person_Name || '|' || Contact_Subject || '|' || Mileage FROM Contact_Notes ORDER BY 1"));
         }
 
         [Fact]
@@ -142,9 +148,9 @@ INSERT INTO Contact_Notes VALUES ('cn1','No','20','7','cm1','2020-03-04','Phone'
             RunImport(DialogResult.Yes, Version5Database("UPDATE System_Settings SET Setting_Value = 'Red' WHERE KeyID = 's2';"));
 
             Assert.Equal(new[] { "1|Acme", "2|Red" },
-                Read("SELECT System_Settings_ID || '|' || Setting_Value FROM System_Settings ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT System_Settings_ID || '|' || Setting_Value FROM System_Settings ORDER BY 1"));
             Assert.Equal(new[] { "1", "2", "3", "4" },
-                Read("SELECT System_Labels_ID FROM System_Labels ORDER BY 1").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT System_Labels_ID FROM System_Labels ORDER BY 1"));
         }
 
         [Fact]
@@ -216,7 +222,7 @@ INSERT INTO Contact_Notes VALUES ('cn1','No','20','7','cm1','2020-03-04','Phone'
                 "INSERT INTO Contact_Notes (KeyID, IsDeleted, Contact_Notes_ID, Contacts_Manager_ID, Contacts_Manager_KeyID) VALUES ('cn3','No','30','7','cm1');"));
 
             Assert.Equal(new[] { a80, new string('c', 80), "" },
-                Read("SELECT Contact_Subject FROM Contact_Notes ORDER BY Contact_Notes_ID").Rows.Cast<DataRow>().Select(r => r[0]));
+                Column("SELECT Contact_Subject FROM Contact_Notes ORDER BY Contact_Notes_ID"));
         }
     }
 }
