@@ -17,8 +17,8 @@ namespace BaseCode6
         internal static void ImportVersion5Data()
         {
             string importSourceConnString = "";
-            object importCount = 0;
-            object recordCount = 0;
+            int importCount = 0;
+            int recordCount = 0;
 
             try
             {
@@ -35,8 +35,8 @@ namespace BaseCode6
                     recordCount = ImportSystemSettings(importSourceConnString);
                     // A negative count means that table failed; zero just means it had no rows,
                     // and both let the import continue.
-                    if (Conversions.ToInteger(recordCount) >= 0)
-                        importCount = Operators.AddObject(importCount, recordCount);
+                    if (recordCount >= 0)
+                        importCount += recordCount;
                     else
                     {
                         // Use the failure to ask whether to continue.
@@ -45,8 +45,8 @@ namespace BaseCode6
                     }
 
                     recordCount = ImportLabels(importSourceConnString);
-                    if (Conversions.ToInteger(recordCount) >= 0)
-                        importCount = Operators.AddObject(importCount, recordCount);
+                    if (recordCount >= 0)
+                        importCount += recordCount;
                     else
                     {
                         // Use the failure to ask whether to continue.
@@ -55,8 +55,8 @@ namespace BaseCode6
                     }
 
                     recordCount = ImportAttachments(importSourceConnString);
-                    if (Conversions.ToInteger(recordCount) >= 0)
-                        importCount = Operators.AddObject(importCount, recordCount);
+                    if (recordCount >= 0)
+                        importCount += recordCount;
                     else
                     {
                         // Use the failure to ask whether to continue.
@@ -65,8 +65,8 @@ namespace BaseCode6
                     }
 
                     recordCount = ImportContacts(importSourceConnString);
-                    if (Conversions.ToInteger(recordCount) >= 0)
-                        importCount = Operators.AddObject(importCount, recordCount);
+                    if (recordCount >= 0)
+                        importCount += recordCount;
                     else
                     {
                         // Use the failure to ask whether to continue.
@@ -75,8 +75,8 @@ namespace BaseCode6
                     }
 
                     recordCount = ImportSystemNotes(importSourceConnString);
-                    if (Conversions.ToInteger(recordCount) >= 0)
-                        importCount = Operators.AddObject(importCount, recordCount);
+                    if (recordCount >= 0)
+                        importCount += recordCount;
                     else
                     {
                         // Use the failure to ask whether to continue.
@@ -85,8 +85,8 @@ namespace BaseCode6
                     }
 
                     recordCount = ImportContactNotes(importSourceConnString);
-                    if (Conversions.ToInteger(recordCount) >= 0)
-                        importCount = Operators.AddObject(importCount, recordCount);
+                    if (recordCount >= 0)
+                        importCount += recordCount;
                     else
                     {
                         // Use the failure to ask whether to continue.
@@ -94,10 +94,9 @@ namespace BaseCode6
                             return;
                     }
 
-                    // importCount is an object summed with VB operators, so it is converted before
-                    // comparing; 1 gets its own wording, and any other total, including 0, is
+                    // 1 gets its own wording, and any other total, including 0, is
                     // shown with digit grouping, such as "1,234 records".
-                    if (Conversions.ToInteger(importCount) == 1)
+                    if (importCount == 1)
                         MessageBox.Show("ONE record has been imported into this database.", "Import Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
                     else
                         MessageBox.Show(Strings.FormatNumber(importCount, 0) + " records have been imported into this database.", "Import Complete", MessageBoxButtons.OK, MessageBoxIcon.Information);
