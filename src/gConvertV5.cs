@@ -106,8 +106,7 @@ namespace BaseCode6
             {
                 // Any error outside the per-table handlers is logged and the import ends quietly,
                 // without the completion message.
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, true, "");
+                gLogs.WriteToLog(ref ex, true, "");
 
                 // Continue on
 
@@ -195,8 +194,7 @@ namespace BaseCode6
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, false, "");
+                gLogs.WriteToLog(ref ex, false, "");
 
                 // -1 marks failure to the caller, which then asks whether to go on; rows saved
                 // before the exception stay saved, because nothing is rolled back.
@@ -287,8 +285,7 @@ namespace BaseCode6
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, false, "");
+                gLogs.WriteToLog(ref ex, false, "");
 
                 rtn = -1;
             }
@@ -374,8 +371,7 @@ namespace BaseCode6
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, false, "");
+                gLogs.WriteToLog(ref ex, false, "");
 
                 rtn = -1;
             }
@@ -692,8 +688,7 @@ namespace BaseCode6
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, false, "");
+                gLogs.WriteToLog(ref ex, false, "");
 
                 rtn = -1;
             }
@@ -821,8 +816,7 @@ namespace BaseCode6
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, false, "");
+                gLogs.WriteToLog(ref ex, false, "");
 
                 rtn = -1;
             }
@@ -914,8 +908,7 @@ namespace BaseCode6
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, false, "");
+                gLogs.WriteToLog(ref ex, false, "");
 
                 rtn = -1;
             }

@@ -20,8 +20,7 @@ namespace DataModule
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, false, selectSql);
+                gLogs.WriteToLog(ref ex, false, selectSql);
                 return null;
             }
         }

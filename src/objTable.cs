@@ -92,8 +92,7 @@ namespace DataModule
             }
             catch (Exception ex)
             {
-                Exception exc = ex;
-                gLogs.WriteToLog(ref exc, showErrors, _tblName);
+                gLogs.WriteToLog(ref ex, showErrors, _tblName);
                 return 0;
             }
         }
