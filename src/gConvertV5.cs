@@ -557,21 +557,21 @@ namespace BaseCode6
                                                                     else
                                                                     {
                                                                         // Make a Contact Note out of this.
-                                                                        DataRow nRrr = xTable.NewRow();
-                                                                        nRrr["KeyID"] = mData.CreateUniqueID();
-                                                                        nRrr["IsActive"] = "Yes";
-                                                                        nRrr["IsDeleted"] = "No";
-                                                                        nRrr["IsEdited"] = "No";
-                                                                        nRrr["Editor"] = "";
-                                                                        nRrr["EditDate"] = System.DateTime.Now.ToOADate();
-                                                                        nRrr["Contacts_ID"] = sourceTable.Rows[i]["Contacts_Manager_ID"].ToString().Trim();
-                                                                        nRrr["Contact_Date"] = DateTime.Today;
-                                                                        nRrr["Communication_Type"] = "Unknown";
-                                                                        nRrr["Contact_Month"] = Strings.Format(DateTime.Today, "MMMM");
-                                                                        nRrr["Contact_Year"] = DateTime.Today.Year.ToString();
-                                                                        nRrr["Person_Name"] = rr["Contact_Name"].ToString();
-                                                                        nRrr["Customer_Request"] = "No";
-                                                                        nRrr["Contact_Subject"] = "Additional Contact";
+                                                                        DataRow noteRow = xTable.NewRow();
+                                                                        noteRow["KeyID"] = mData.CreateUniqueID();
+                                                                        noteRow["IsActive"] = "Yes";
+                                                                        noteRow["IsDeleted"] = "No";
+                                                                        noteRow["IsEdited"] = "No";
+                                                                        noteRow["Editor"] = "";
+                                                                        noteRow["EditDate"] = DateTime.Now.ToOADate();
+                                                                        noteRow["Contacts_ID"] = sourceTable.Rows[i]["Contacts_Manager_ID"].ToString().Trim();
+                                                                        noteRow["Contact_Date"] = DateTime.Today;
+                                                                        noteRow["Communication_Type"] = "Unknown";
+                                                                        noteRow["Contact_Month"] = Strings.Format(DateTime.Today, "MMMM");
+                                                                        noteRow["Contact_Year"] = DateTime.Today.Year.ToString();
+                                                                        noteRow["Person_Name"] = rr["Contact_Name"].ToString();
+                                                                        noteRow["Customer_Request"] = "No";
+                                                                        noteRow["Contact_Subject"] = "Additional Contact";
                                                                         // Make a Note
                                                                         string simpleNote = "";
                                                                         string tmpS = rr["Work_Phone"].ToString().Trim();
@@ -613,20 +613,20 @@ namespace BaseCode6
                                                                         tmpS = rr["Notes"].ToString().Trim();
                                                                         if (tmpS.Length > 0)
                                                                             simpleNote = simpleNote + "Original Notes: " + tmpS + "\r\n";
-                                                                        nRrr["Notes"] = simpleNote;
-                                                                        nRrr["Mileage"] = 0;
-                                                                        nRrr["Time_Spent"] = 0;
-                                                                        nRrr["Contacts_KeyID"] = cKeyid;
+                                                                        noteRow["Notes"] = simpleNote;
+                                                                        noteRow["Mileage"] = 0;
+                                                                        noteRow["Time_Spent"] = 0;
+                                                                        noteRow["Contacts_KeyID"] = cKeyid;
                                                                         // This overwrites the trimmed string set earlier
                                                                         // with the raw source value; it is this value that
                                                                         // gets saved.
-                                                                        nRrr["Contacts_ID"] = sourceTable.Rows[i]["Contacts_Manager_ID"];
-                                                                        nRrr["DupCheck"] = "";
+                                                                        noteRow["Contacts_ID"] = sourceTable.Rows[i]["Contacts_Manager_ID"];
+                                                                        noteRow["DupCheck"] = "";
                                                                         // Left blank in the same way the other import paths
                                                                         // leave their own ID fields blank; the save is
                                                                         // handed the row with only the other columns filled.
-                                                                        nRrr["Contact_Notes_ID"] = "";
-                                                                        xTable.Rows.Add(nRrr);
+                                                                        noteRow["Contact_Notes_ID"] = "";
+                                                                        xTable.Rows.Add(noteRow);
                                                                     }
                                                                 }
                                                             }
@@ -775,19 +775,19 @@ namespace BaseCode6
 
                                             case "Contact_Subject":
                                                 {
-                                                    string v4CtNote = sourceTable.Rows[i]["Activity_Description"] is DBNull ? null : Conversions.ToString(sourceTable.Rows[i]["Activity_Description"]);
-                                                    if (v4CtNote is not null)
+                                                    string subject = sourceTable.Rows[i]["Activity_Description"] is DBNull ? null : Conversions.ToString(sourceTable.Rows[i]["Activity_Description"]);
+                                                    if (subject is not null)
                                                     {
                                                         // Subjects are cut to fit a short field: a
                                                         // 100-character description keeps its first 80
                                                         // characters, while an 80-character one is kept
                                                         // whole.
-                                                        if (v4CtNote.Length > 80)
-                                                            v4CtNote = v4CtNote.Substring(0, 80);
+                                                        if (subject.Length > 80)
+                                                            subject = subject.Substring(0, 80);
                                                     }
                                                     else
-                                                        v4CtNote = "";
-                                                    nRow[importFields[f]] = v4CtNote;
+                                                        subject = "";
+                                                    nRow[importFields[f]] = subject;
                                                         break;
                                                 }
 
