@@ -3,11 +3,9 @@ using DataModule;
 using System;
 using System.Collections;
 using System.Data;
-using System.Runtime.CompilerServices;
 using System.Windows.Forms;
 using Microsoft.VisualBasic;
 using Microsoft.VisualBasic.CompilerServices;
-using static Microsoft.VisualBasic.Strings;
 using static Microsoft.VisualBasic.Information;
 
 namespace BaseCode6
@@ -108,8 +106,6 @@ namespace BaseCode6
                 // without the completion message.
                 gLogs.WriteToLog(ref ex, true, "");
 
-                // Continue on
-
             }
 
         }
@@ -171,7 +167,7 @@ namespace BaseCode6
                                             // SystemDate is cleared rather than copied, so the
                                             // saved row gets whatever the save step puts in for a
                                             // null date.
-                                            if (Operators.CompareString(importFields[f], "SystemDate", false) == 0)
+                                            if (importFields[f] == "SystemDate")
                                                 nRow[importFields[f]] = DBNull.Value;
                                             else
                                                 nRow[importFields[f]] = sourceTable.Rows[i][importFields[f]];
@@ -247,7 +243,7 @@ namespace BaseCode6
                                     int f_loopTo = importFields.GetUpperBound(0);
                                     for (f = 0; f <= f_loopTo; f++)
                                     {
-                                        switch (importFields[f] ?? "")
+                                        switch (importFields[f])
                                         {
                                             case "Source_KeyID":
                                             case "System_Labels_ID":
@@ -334,7 +330,7 @@ namespace BaseCode6
                                     int f_loopTo = importFields.GetUpperBound(0);
                                     for (f = 0; f <= f_loopTo; f++)
                                     {
-                                        switch (importFields[f] ?? "")
+                                        switch (importFields[f])
                                         {
                                             // IDs and file details are blanked and the edit date
                                             // cleared, so every attachment is stored as a new
@@ -421,7 +417,6 @@ namespace BaseCode6
                         {
                             if (sourceTable.Rows.Count > 0)
                             {
-                                IEnumerator enumRows = default;
                                 string recCount = sourceTable.Rows.Count.ToString();
                                 int loopTo = sourceTable.Rows.Count - 1;
                                 for (i = 0; i <= loopTo; i++)
@@ -436,8 +431,7 @@ namespace BaseCode6
                                     int f_loopTo = importFields.GetUpperBound(0);
                                     for (f = 0; f <= f_loopTo; f++)
                                     {
-                                        string fldnam = importFields[f];
-                                        switch (fldnam ?? "")
+                                        switch (importFields[f])
                                         {
                                             // Left untouched here because the Phone_1 case fills
                                             // these three fields after merging in the linked rows;
@@ -530,11 +524,11 @@ namespace BaseCode6
                                                         {
                                                             if (contactsTable.Rows.Count > 0)
                                                             {
-                                                                enumRows = contactsTable.Rows.GetEnumerator();
+                                                                IEnumerator enumRows = contactsTable.Rows.GetEnumerator();
                                                                 while (enumRows.MoveNext())
                                                                 {
                                                                     DataRow rr = (DataRow)enumRows.Current;
-                                                                    if (Operators.CompareString(rr["KeyID"].ToString(), cKeyid, false) == 0)
+                                                                    if (rr["KeyID"].ToString() == cKeyid)
                                                                     { 
                                                                         // The record in the table to look for that matches the original
                                                                         // Now look for more contact info
@@ -668,8 +662,7 @@ namespace BaseCode6
                                     objCtNotes cTable = (objCtNotes)gBase.ReferenceToTableObject(ref isOpen, gApp._tblContactNotes);
                                     if (cTable is not null)
                                     {
-                                        IEnumerator loopEnum = default;
-                                            loopEnum = xTable.Rows.GetEnumerator();
+                                        IEnumerator loopEnum = xTable.Rows.GetEnumerator();
                                         while (loopEnum.MoveNext())
                                         {
                                             DataRow nRow = (DataRow)loopEnum.Current;
@@ -737,8 +730,7 @@ namespace BaseCode6
                                     int f_loopTo = importFields.GetUpperBound(0);
                                     for (f = 0; f <= f_loopTo; f++)
                                     {
-                                        string fldnam = importFields[f];
-                                        switch (fldnam ?? "")
+                                        switch (importFields[f])
                                         {
                                             // Old note columns are renamed into the new ones;
                                             // Contacts_ID uses the same number as the contact
@@ -866,7 +858,7 @@ namespace BaseCode6
                                     int f_loopTo = importFields.GetUpperBound(0);
                                     for (f = 0; f <= f_loopTo; f++)
                                     {
-                                        switch (importFields[f] ?? "")
+                                        switch (importFields[f])
                                         {
                                             // The sticky note's old KeyID is kept as Parent_KeyID
                                             // so the link back to the source record survives, and
